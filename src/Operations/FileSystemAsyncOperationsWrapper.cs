@@ -21,25 +21,25 @@ namespace FenraNix.IO.Operations
         /// Runs synchronously on the caller's thread, unlike the other members, so any blocking in
         /// the proxy is felt directly.
         /// </summary>
-        public IFileSystemStructureLinkInfo GetLinkInfo(string fullName)
+        public Task<IFileSystemStructureLinkInfo> GetLinkInfoAsync(string fullName)
         {
-            return Proxy.GetLinkInfo(fullName);
+            return Task.FromResult(Proxy.GetLinkInfo(fullName));
         }
-        public Task<Stream> ReadFileAsync(FileLink file)
+        public Task ReadFileAsync(FileLink file, Stream stream)
         {
             // Exceptions from the proxy are not thrown here; they surface when the returned task
             // is awaited.
-            return Task.Run(() => Proxy.ReadFile(file));
+            return Task.Run(() => Proxy.ReadFile(file, stream));
         }
-        public Task<IFileLinkInfo> WriteFileAsync(FileLink file, Stream stream)
+        public Task<IFileLinkInfo> WriteFileAsync(FileLink file, Stream stream, bool overwrite)
         {
             // The stream is read on another thread, so the caller must keep it open and untouched
             // until the task completes.
-            return Task.Run(() => Proxy.WriteFile(file, stream));
+            return Task.Run(() => Proxy.WriteFile(file, stream, overwrite));
         }
-        public Task<IFileLinkInfo> MoveFileAsync(FileLink source, FileLink destination)
+        public Task<IFileLinkInfo> MoveFileAsync(FileLink source, FileLink destination, bool overwrite)
         {
-            return Task.Run(() => Proxy.MoveFile(source, destination));
+            return Task.Run(() => Proxy.MoveFile(source, destination, overwrite));
         }
         public Task DeleteFileAsync(FileLink file)
         {

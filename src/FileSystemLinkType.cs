@@ -1,0 +1,7 @@
+namespace FenraNix.IO;
+
+public enum FileSystemLinkType
+{
+    File,
+    Directory
+}

@@ -1,0 +1,6 @@
+namespace FenraNix.IO;
+
+public interface IFileSystemLink
+{
+    string FullName { get; }
+}

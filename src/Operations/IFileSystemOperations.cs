@@ -1,0 +1,6 @@
+namespace FenraNix.IO.Operations
+{
+    public interface IFileSystemOperations : IFileSystemReadOperations, IFileSystemWriteOperations
+    {
+    }
+}
