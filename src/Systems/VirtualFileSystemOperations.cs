@@ -206,7 +206,7 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
             return realDirectory
                 .FileSystem
                 .GetLinksCore(realDirectory.FileSystem.ReadOperations.GetLinks(realDirectory, options), realDirectory, options.Recursive)
-                .Select(x => ToLinkInfo(path, x))
+                .Select(x => ToLinkInfo(path, realDirectory, x))
                 .ToList();
         }     
     }
@@ -233,7 +233,7 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
 
             return fileSystem
                 .GetLinksCore(result, realDirectory, options.Recursive)
-                .Select(x => ToLinkInfo(path, x))
+                .Select(x => ToLinkInfo(path, realDirectory, x))
                 .ToList();
         }
     }
@@ -376,8 +376,8 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
                 return new VirtualDirectoryInfo(PathHelper.Combine(directory, x.Name, '/'), (VirtualDirectory)x.Value);
         }
     }
-    private static IFileSystemStructureLinkInfo ToLinkInfo(string directory, FileSystemStructureLink sl)
-        => new RealLinkInfo(PathHelper.Combine(directory, sl.Name, '/'), sl);
+    private static IFileSystemStructureLinkInfo ToLinkInfo(string directory, DirectoryLink realDirectory, FileSystemStructureLink sl)
+        => new RealLinkInfo(PathHelper.Combine(directory, sl.FullName.Substring(realDirectory.FullName.Length), '/'), sl);
 
 
     /// <summary>
