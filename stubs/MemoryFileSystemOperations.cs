@@ -105,6 +105,7 @@ public sealed class MemoryFileSystemOperations : IFileSystemOperations,
         if (below.Count > 0 && !recursive)
             throw new IOException($"The directory {directory.FullName} is not empty.");
 
+        below.ForEach(x => CheckWritable(_entries[x], x));
         foreach (var path in below.Append(directory.FullName))
             _entries.Remove(path);
     }
