@@ -1,6 +1,6 @@
 using System;
-using System.Threading.Tasks;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace FenraNix.IO;
 
