@@ -43,12 +43,11 @@ public sealed class MemoryFileSystemOperations : IFileSystemOperations,
     public IList<IFileSystemStructureLinkInfo> GetLinks(DirectoryLink directory, FileSystem.ListingOptions options)
     {
         Get(directory.FullName, true);
-        var prefix = directory.FullName.TrimEnd('/') + "/";
-        return _entries
-            .Where(x => x.Key.Length > prefix.Length && x.Key.StartsWith(prefix, StringComparison.Ordinal))
-            .Where(x => options.Recursive || x.Key.IndexOf('/', prefix.Length) < 0)
-            .OrderBy(x => x.Key, StringComparer.Ordinal)
-            .Select(x => (IFileSystemStructureLinkInfo)new Info(x.Key, x.Value))
+        var prefixLength = directory.FullName.TrimEnd('/').Length + 1;
+        return Below(directory.FullName)
+            .Where(x => options.Recursive || x.IndexOf('/', prefixLength) < 0)
+            .OrderBy(x => x, StringComparer.Ordinal)
+            .Select(x => (IFileSystemStructureLinkInfo)new Info(x, _entries[x]))
             .ToList();
     }
 
@@ -190,8 +189,14 @@ public sealed class MemoryFileSystemOperations : IFileSystemOperations,
         if (entry.IsReadOnly)
             throw new UnauthorizedAccessException($"{fullName} is read-only.");
     }
+    /// <summary>
+    /// The paths of everything below the directory.
+    /// </summary>
     private IEnumerable<string> Below(string fullName)
-        => _entries.Keys.Where(x => x.StartsWith(fullName.TrimEnd('/') + "/", StringComparison.Ordinal));
+    {
+        var prefix = fullName.TrimEnd('/') + "/";
+        return _entries.Keys.Where(x => x.Length > prefix.Length && x.StartsWith(prefix, StringComparison.Ordinal));
+    }
 
     private Version FindVersion(FileVersionLink file)
         => _entries.GetValueOrDefault(file.File.FullName)?.Versions.FirstOrDefault(x => x.ModifyTime == file.ModifyTime);
