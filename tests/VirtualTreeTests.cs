@@ -41,6 +41,7 @@ public class VirtualTreeTests
     public async Task BrowsesTheTree()
     {
         Assert.True(Tree.ReadOperations.GetLinkInfo("/").IsDirectory);
+        Assert.True(Tree.ReadOperations.GetLinkInfo("/more/").IsDirectory);
         Assert.True(_root.GetDirectory("docs").Info.IsDirectory);
         Assert.Equal("b", Read(_root.GetFile("docs/a/b.txt")));
         Assert.False(_root.GetFile("docs/a/missing.txt").Exists);

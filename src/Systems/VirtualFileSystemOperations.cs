@@ -41,8 +41,8 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
         => GetLinkInfoAsync(fullName).GetAwaiter().GetResult();
     public async Task<IFileSystemStructureLinkInfo> GetLinkInfoAsync(string fullName)
     {
-        // Handled before the walk because PathEnumerator would yield an empty segment for "/" and
-        // stop there.
+        // Handled before the walk because PathEnumerator stops at the empty segment of "/" and
+        // yields nothing.
         if (fullName == "/")
             return Root.Root.Info;
 
@@ -575,7 +575,7 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
             if (_end < 0)
                 _end = _fullName.Length;
 
-            return _end >= _start;
+            return _end > _start;
         }
 
         public PathEnumerator GetEnumerator()
