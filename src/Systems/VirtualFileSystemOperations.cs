@@ -265,17 +265,17 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
         // Checked before fetching so an unsupported real file system fails here rather than on a
         // null HistoryOperations.
         realFile.FileSystem.CheckFileHistorySupport();
-        var virtualInfo = realFile.FileSystem.HistoryOperations.GetFileVersionInfo(realFile, modifyTime);
+        var versionInfo = realFile.FileSystem.HistoryOperations.GetFileVersionInfo(realFile, modifyTime);
         // The version is wrapped with the real file, so later reads and deletes of this version go
         // straight to the real file system.
-        return virtualInfo != null ? new RealFileVersionInfo(new FileVersionLink(realFile, virtualInfo)) : null;
+        return versionInfo != null ? new RealFileVersionInfo(new FileVersionLink(realFile, versionInfo)) : null;
     }
     public async Task<IFileVersionLinkInfo> GetFileVersionInfoAsync(FileLink file, DateTime modifyTime)
     {
         var realFile = ToRealFile(file);
         realFile.FileSystem.CheckFileHistorySupport();
-        var virtualInfo = await realFile.FileSystem.HistoryOperationsAsync.GetFileVersionInfoAsync(realFile, modifyTime).ConfigureAwait(false);
-        return virtualInfo != null ? new RealFileVersionInfo(new FileVersionLink(realFile, virtualInfo)) : null;
+        var versionInfo = await realFile.FileSystem.HistoryOperationsAsync.GetFileVersionInfoAsync(realFile, modifyTime).ConfigureAwait(false);
+        return versionInfo != null ? new RealFileVersionInfo(new FileVersionLink(realFile, versionInfo)) : null;
     }
     public Stream ReadFileVersion(FileVersionLink file)
         => ToRealFileVersion(file).Read();
@@ -351,29 +351,29 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
 
     public bool HasReadAccess(FileVersionLink link)
     {
-        var realFile = ToRealFileVersion(link);
+        var realVersion = ToRealFileVersion(link);
         // Unlike structure links, there is no null check on the history operations here.
-        return realFile.FileSystem.HistoryOperations.HasReadAccess(realFile);
+        return realVersion.FileSystem.HistoryOperations.HasReadAccess(realVersion);
     }
     public bool HasWriteAccess(FileVersionLink link)
     {
-        var realFile = ToRealFileVersion(link);
-        return realFile.FileSystem.HistoryOperations.HasWriteAccess(realFile);
+        var realVersion = ToRealFileVersion(link);
+        return realVersion.FileSystem.HistoryOperations.HasWriteAccess(realVersion);
     }
 
     /// <summary>
     /// Entries hold either a real link or a nested virtual directory. Anything that is not a
     /// structure link is assumed to be a VirtualDirectory, and the cast throws otherwise.
     /// </summary>
-    private static IFileSystemStructureLinkInfo ToLinkInfo(string directory, VirtualDirectoryEntry x)
+    private static IFileSystemStructureLinkInfo ToLinkInfo(string directory, VirtualDirectoryEntry entry)
     {
-        switch (x.Value)
+        switch (entry.Value)
         {
             case FileSystemStructureLink sl:
-                return new RealLinkInfo(PathHelper.Combine(directory, x.Name, '/'), sl);
+                return new RealLinkInfo(PathHelper.Combine(directory, entry.Name, '/'), sl);
 
             default:
-                return new VirtualDirectoryInfo(PathHelper.Combine(directory, x.Name, '/'), (VirtualDirectory)x.Value);
+                return new VirtualDirectoryInfo(PathHelper.Combine(directory, entry.Name, '/'), (VirtualDirectory)entry.Value);
         }
     }
     private static IFileSystemStructureLinkInfo ToLinkInfo(string directory, DirectoryLink realDirectory, FileSystemStructureLink sl)
@@ -410,9 +410,9 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
     /// Same mapping as ToRealFile, but for directories. Passing a purely virtual directory throws,
     /// so callers that accept one must check TryToVirtualDirectory first.
     /// </summary>
-    private static DirectoryLink ToRealDirectory(DirectoryLink file)
+    private static DirectoryLink ToRealDirectory(DirectoryLink directory)
     {
-        return (file.Info switch
+        return (directory.Info switch
         {
             RealLinkInfo x => x.Link as DirectoryLink,
             RealNotFoundInfo x => x.Directory.GetDirectory(x.DirectoryRelativePath),
