@@ -224,14 +224,14 @@ internal sealed class VirtualFileSystemOperations : IFileSystemWriteOperations,
         else
         {
             var realDirectory = ToRealDirectory(directory);
-            var fileSystem = realDirectory.FileSystem;
             var result = await realDirectory
                 .FileSystem
                 .ReadOperationsAsync
                 .GetLinksAsync(realDirectory, options)
                 .ConfigureAwait(false);
 
-            return fileSystem
+            return realDirectory
+                .FileSystem
                 .GetLinksCore(result, realDirectory, options.Recursive)
                 .Select(x => ToLinkInfo(path, realDirectory, x))
                 .ToList();
